@@ -252,9 +252,6 @@ public class MyGame : MonoBehaviour {
         for (int i = 0; i < tombs.Count; i++)
         {
             float angle = Vector3.Angle(referencePoint.position, tombs[i].tomb.position);
-            // Vector3.Angle already returns degrees, so this scales the value by about 57; the 50
-            // and 130 limits below are compared against the scaled value.
-            angle *= Mathf.Rad2Deg;
 
             if (angle < 50f && !tombs[i].isShow)
             {
@@ -382,11 +379,10 @@ public class MyGame : MonoBehaviour {
 
                 first.score = circles;
 
-                // Counts back from the end over friends with lower scores; this gives the insert
-                // position only if the list is sorted with lower scores at the end.
+                // Counts back from the end over friends with lower scores.
                 int index = MyFacebook.instance.friendsInfo.Count;
 
-                foreach (MyFacebook.FrInfo f in MyFacebook.instance.friendsInfo)
+                foreach (MyFacebook.FrInfo f in Enumerable.Reverse(MyFacebook.instance.friendsInfo))
                 {
                     if (System.Convert.ToInt32(f.score) < circles)
                     {
@@ -632,8 +628,6 @@ public class MyGame : MonoBehaviour {
 
         if (data.doubleCoins)
         {
-            // Double coins also adds a second circle to the count each lap.
-            circles += 1;
             coins *= 2;
         }
 
@@ -664,14 +658,14 @@ public class MyGame : MonoBehaviour {
         speed = Config.startSpeed + Config.stepSpeed * circles;
         speed = Mathf.Min(Config.maxSpeed, speed);
 
-        // Circle speed is measured from startCircleSpeed used as a circle count; below it the
-        // speed can fall under the start value.
-        circleSpeed = Config.startCircleSpeed + (circles - Config.startCircleSpeed) * Config.stepCircleSpeed;
+        // Circle speed is counted from startCircleRotLvl, the circle from which the circle turns,
+        // so it starts at startCircleSpeed.
+        circleSpeed = Config.startCircleSpeed + (circles - Config.startCircleRotLvl) * Config.stepCircleSpeed;
         circleSpeed = Mathf.Min(Config.maxCircleSpeed, circleSpeed);
 
         // The circle's spin direction flips every reverseCircleDirLvl circles, counted from the
         // same base.
-        if ((circles - Config.startCircleSpeed) % Config.reverseCircleDirLvl == 0)
+        if ((circles - Config.startCircleRotLvl) % Config.reverseCircleDirLvl == 0)
         {
             rotDirCircle.z = -rotDirCircle.z;
         }

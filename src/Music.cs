@@ -1,0 +1,5 @@
+public class Music {
+	public enum Type {
+		game
+	}
+}
