@@ -94,6 +94,14 @@ public class GameTests {
 		return s.game.mummy.localPosition.x > 9000;
 	}
 
+	// A run started on harmless tombs.
+	static Scene started (Action<GameData> set = null, int seed = 1) {
+		Scene s = load(set, seed);
+		harmless(s);
+		s.Press("StartGame");
+		return s;
+	}
+
 	// Harmless laps, then the tombs hit; gives the round's circles.
 	static int crash (Scene s, int laps) {
 		harmless(s);
@@ -153,6 +161,7 @@ public class GameTests {
 		s.Press("StartGame");
 		s.Press("ChangeOrbit");
 		Assert.True(inner(s));
+		Assert.Equal(10, s.game.particles.emitted);
 		Assert.Equal(280, Vector3.Distance(s.game.mummy.position, Vector3.zero), 2);
 		s.Press("ChangeOrbit");
 		Assert.Equal(400, Vector3.Distance(s.game.mummy.position, Vector3.zero), 2);
@@ -179,9 +188,7 @@ public class GameTests {
 
 	[Fact]
 	public void DoubleCoinsDoublesCoinsNotCircles () {
-		Scene s = load(d => d.doubleCoins = true);
-		harmless(s);
-		s.Press("StartGame");
+		Scene s = started(d => d.doubleCoins = true);
 		until(() => GameData.Get().coins > 0);
 		Assert.Equal(1, circles(s));
 		Assert.Equal(10, GameData.Get().coins);
@@ -189,9 +196,7 @@ public class GameTests {
 
 	[Fact]
 	public void TombsRiseWithin50DegreesAndGoDownPast130 () {
-		Scene s = load();
-		harmless(s);
-		s.Press("StartGame");
+		Scene s = started();
 		until(() => circles(s) == 1);
 		int rose = 0, fell = 0;
 		for (int f = 0; f < 600; f++) {
@@ -211,9 +216,7 @@ public class GameTests {
 
 	[Fact]
 	public void TombRulesFirstQuarterAndNoFourAlike () {
-		Scene s = load();
-		harmless(s);
-		s.Press("StartGame");
+		Scene s = started();
 		Engine.Frame(frame);
 		while (s.game.rotatedObj.eulerAngles.z > 271) {
 			Assert.Equal(new[] { s.tombs[3] }, s.tombs.Where(t => t.isShow));
@@ -226,20 +229,19 @@ public class GameTests {
 			Engine.Frame(frame);
 			for (int i = 0; i < 6; i++) {
 				if (s.tombs[i].isShow && !shown[i]) {
-					drawn += s.tombs[i].top.activeSelf ? "t" : "b";
+					drawn += s.tombs[i].top.activeSelf ? "t" : s.tombs[i].bottom.activeSelf ? "b" : "-";
 				}
 			}
 		}
 		Assert.True(drawn.Length > 40);
 		Assert.DoesNotContain("tttt", drawn);
 		Assert.DoesNotContain("bbbb", drawn);
+		Assert.DoesNotContain("-", drawn);
 	}
 
 	[Fact]
 	public void TombRingTurnsFromStartCircleRotLvl () {
-		Scene s = load();
-		harmless(s);
-		s.Press("StartGame");
+		Scene s = started();
 		until(() => circles(s) == Config.startCircleRotLvl - 1);
 		Assert.Equal(0, turn(s.game.circle));
 		until(() => circles(s) == Config.startCircleRotLvl);
@@ -260,6 +262,7 @@ public class GameTests {
 			d.circles = 4;
 		});
 		int n = crash(s, 2);
+		Assert.Equal(2, s.game.mummyParticles.mummyParticles[0].emitted);
 		GameData data = saved();
 		Assert.Equal(n, data.bestResult);
 		Assert.Equal(4 + n, data.circles);
@@ -300,6 +303,10 @@ public class GameTests {
 		Scene s = load();
 		crash(s, 2);
 		s.Run(1);
+		s.Press("ContinueClick");
+		s.Press("Continue");
+		until(() => crashed(s));
+		s.Run(1);
 		s.Press("Restart");
 		harmless(s);
 		Assert.Equal("0", s.game.currentScores.text);
@@ -314,9 +321,7 @@ public class GameTests {
 	[Fact]
 	public void BoosterDropsAcrossTheRingBetweenTombs () {
 		for (int seed = 1; seed <= 6; seed++) {
-			Scene s = load(null, seed);
-			harmless(s);
-			s.Press("StartGame");
+			Scene s = started(null, seed);
 			s.Run(14.9f);
 			Assert.Null(onRing(s));
 			until(() => onRing(s) != null, 0.2f);
@@ -400,9 +405,7 @@ public class GameTests {
 
 	[Fact]
 	public void ShareHandsOnTheRoundsCircles () {
-		Scene s = load();
-		harmless(s);
-		s.Press("StartGame");
+		Scene s = started();
 		until(() => circles(s) == 1);
 		s.Press("PostScoreInFacebook");
 		s.Press("PostScoresInTwitter");
