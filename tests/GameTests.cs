@@ -102,10 +102,8 @@ public class GameTests {
 		return s;
 	}
 
-	// Harmless laps, then the tombs hit; gives the round's circles.
+	// Harmless laps of a started run, then the tombs hit; gives the round's circles.
 	static int crash (Scene s, int laps) {
-		harmless(s);
-		s.Press("StartGame");
 		until(() => circles(s) == laps);
 		harmless(s, false, false);
 		until(() => crashed(s));
@@ -121,7 +119,7 @@ public class GameTests {
 			Vector3 p = s.tombs[i].tomb.position;
 			Assert.Equal(345, Vector3.Distance(p, Vector3.zero), 2);
 			Assert.Equal((90 + 60 * i) % 360, angleOf(p), 2);
-			Assert.Equal((360 + 60 * i) % 360, s.tombs[i].tomb.eulerAngles.z, 2);
+			Assert.Equal(60 * i, s.tombs[i].tomb.eulerAngles.z, 2);
 		}
 		Assert.Equal("game", s.sound.music.clip.name);
 	}
@@ -257,7 +255,7 @@ public class GameTests {
 
 	[Fact]
 	public void CrashSavesPostsAndShowsThePopup () {
-		Scene s = load(d => {
+		Scene s = started(d => {
 			Application.platform = RuntimePlatform.Android;
 			d.circles = 4;
 		});
@@ -280,7 +278,7 @@ public class GameTests {
 
 	[Fact]
 	public void ContinueUndoesTheSaveAndGivesGrace () {
-		Scene s = load(d => d.circles = 4);
+		Scene s = started(d => d.circles = 4);
 		crash(s, 1);
 		s.Run(1);
 		s.Press("ContinueClick");
@@ -300,7 +298,7 @@ public class GameTests {
 
 	[Fact]
 	public void RestartResetsTheRound () {
-		Scene s = load();
+		Scene s = started();
 		crash(s, 2);
 		s.Run(1);
 		s.Press("ContinueClick");
@@ -397,7 +395,7 @@ public class GameTests {
 		until(() => circles(s) == 2);
 		Assert.Equal("beaten", card.score.text);
 
-		s = load(d => signIn(("f1", 50), ("f2", 30), ("f3", 1), ("me", 0)));
+		s = started(d => signIn(("f1", 50), ("f2", 30), ("f3", 1), ("me", 0)));
 		int n = crash(s, 2);
 		Assert.Equal("f1 f2 me f3", string.Join(" ", MyFacebook.instance.friendsInfo.Select(f => f.id)));
 		Assert.Equal(n, MyFacebook.instance.friendsInfo[2].score);
