@@ -10,12 +10,7 @@ if (args.Contains("--android")) {
 }
 int friends = Array.IndexOf(args, "--friends");
 if (friends >= 0) {
-	FB.IsLoggedIn = true;
-	FB.UserId = "me";
-	foreach (string pair in args[friends + 1].Split(',')) {
-		string[] f = pair.Split('=');
-		MyFacebook.instance.friendsInfo.Add(new MyFacebook.FrInfo { id = f[0], name = f[0], score = int.Parse(f[1]) });
-	}
+	Scene.SignIn(args[friends + 1]);
 }
 
 Scene scene = new Scene();
@@ -40,12 +35,10 @@ string status () {
 	MyGame game = scene.game;
 	string tombs = string.Join(" ", scene.tombs.Select(t => t.top.activeSelf ? "top" : t.bottom.activeSelf ? "bottom" : "off"));
 	string booster = "none";
-	for (int i = 0; i < game.boosterWrapper.childCount; i++) {
-		Transform b = game.boosterWrapper.GetChild(i);
-		if (b.gameObject.activeSelf) {
-			Vector3 p = b.position;
-			booster = b.GetComponent<Booster>().type + " at " + (Math.Atan2(p.y, p.x) * 180 / Math.PI).ToString("0");
-		}
+	Booster onRing = scene.BoosterOnRing();
+	if (onRing != null) {
+		Vector3 p = onRing.transform.position;
+		booster = onRing.type + " at " + (Math.Atan2(p.y, p.x) * 180 / Math.PI).ToString("0");
 	}
 	return string.Format(CultureInfo.InvariantCulture,
 		"ring {0:0.0} | {1} orbit | circles {2} | {3} | coins {4} | tombs {5} | booster {6} | timer {7} | hint {8} | popup {9} | video {10} | dot {11}",

@@ -151,6 +151,30 @@ public class Scene {
 		game.educationInfo.SetActive(false);
 	}
 
+	/// <summary>
+	/// Signs the Facebook stand-in in as the player "me", with friends such as "f1=12,f2=5,me=0",
+	/// highest score first, the player among them.
+	/// </summary>
+	public static void SignIn (string friends) {
+		FB.IsLoggedIn = true;
+		FB.UserId = "me";
+		foreach (string pair in friends.Split(',')) {
+			string[] f = pair.Split('=');
+			MyFacebook.instance.friendsInfo.Add(new MyFacebook.FrInfo { id = f[0], name = f[0], score = int.Parse(f[1]) });
+		}
+	}
+
+	/// <summary>The booster standing on the ring, or null.</summary>
+	public Booster BoosterOnRing () {
+		Transform wrapper = game.boosterWrapper;
+		for (int i = 0; i < wrapper.childCount; i++) {
+			if (wrapper.GetChild(i).gameObject.activeSelf) {
+				return wrapper.GetChild(i).GetComponent<Booster>();
+			}
+		}
+		return null;
+	}
+
 	/// <summary>That many seconds of frames, 60 a second.</summary>
 	public void Run (float seconds) {
 		for (int i = 0; i < Math.Round(seconds * 60); i++) {

@@ -80,16 +80,6 @@ public class GameTests {
 		return s.game.mummy.parent == s.game.internalObj;
 	}
 
-	static Booster onRing (Scene s) {
-		Transform wrapper = s.game.boosterWrapper;
-		for (int i = 0; i < wrapper.childCount; i++) {
-			if (wrapper.GetChild(i).gameObject.activeSelf) {
-				return wrapper.GetChild(i).GetComponent<Booster>();
-			}
-		}
-		return null;
-	}
-
 	static bool crashed (Scene s) {
 		return s.game.mummy.localPosition.x > 9000;
 	}
@@ -146,9 +136,9 @@ public class GameTests {
 		Assert.False(saved().tutorial);
 		harmless(s);
 		s.Run(14.8f);
-		Assert.Null(onRing(s));
+		Assert.Null(s.BoosterOnRing());
 		s.Run(0.4f);
-		Assert.NotNull(onRing(s));
+		Assert.NotNull(s.BoosterOnRing());
 	}
 
 	[Fact]
@@ -321,9 +311,9 @@ public class GameTests {
 		for (int seed = 1; seed <= 6; seed++) {
 			Scene s = started(null, seed);
 			s.Run(14.9f);
-			Assert.Null(onRing(s));
-			until(() => onRing(s) != null, 0.2f);
-			Booster b = onRing(s);
+			Assert.Null(s.BoosterOnRing());
+			until(() => s.BoosterOnRing() != null, 0.2f);
+			Booster b = s.BoosterOnRing();
 			Assert.NotEqual(Booster.Type.slow, b.type);
 			Vector3 p = b.transform.position;
 			Assert.Equal(400, Vector3.Distance(p, Vector3.zero), 1);
@@ -335,8 +325,8 @@ public class GameTests {
 
 	// Sets the next booster's type and plays until the mummy catches it.
 	static void catchBooster (Scene s, Booster.Type type) {
-		until(() => onRing(s) != null, 20);
-		Booster b = onRing(s);
+		until(() => s.BoosterOnRing() != null, 20);
+		Booster b = s.BoosterOnRing();
 		b.SetType(type);
 		until(() => !b.gameObject.activeSelf, 10);
 	}
@@ -373,18 +363,9 @@ public class GameTests {
 		Assert.False(crashed(s));
 	}
 
-	// Signs the player "me" in with these friends, highest score first.
-	static void signIn (params (string id, int score)[] friends) {
-		FB.IsLoggedIn = true;
-		FB.UserId = "me";
-		foreach (var f in friends) {
-			MyFacebook.instance.friendsInfo.Add(new MyFacebook.FrInfo { id = f.id, name = f.id, score = f.score });
-		}
-	}
-
 	[Fact]
 	public void FriendChallengeCountsDownAndPlacesTheNewBest () {
-		Scene s = load(d => signIn(("f1", 2), ("me", 0)));
+		Scene s = load(d => Scene.SignIn("f1=2,me=0"));
 		ProfileView card = s.game.friendView.GetChild(0).GetComponent<ProfileView>();
 		Assert.Equal("f1", card.name.text);
 		Assert.Equal("2", card.score.text);
@@ -395,7 +376,7 @@ public class GameTests {
 		until(() => circles(s) == 2);
 		Assert.Equal("beaten", card.score.text);
 
-		s = started(d => signIn(("f1", 50), ("f2", 30), ("f3", 1), ("me", 0)));
+		s = started(d => Scene.SignIn("f1=50,f2=30,f3=1,me=0"));
 		int n = crash(s, 2);
 		Assert.Equal("f1 f2 me f3", string.Join(" ", MyFacebook.instance.friendsInfo.Select(f => f.id)));
 		Assert.Equal(n, MyFacebook.instance.friendsInfo[2].score);
