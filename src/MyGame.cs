@@ -866,6 +866,10 @@ public class MyGame : MonoBehaviour {
             if (type == Booster.Type.slow && circles < 6)
                 continue;
 
+            // Only boosters the player has in stock drop.
+            if (data.boosters[type.ToString()] <= 0)
+                continue;
+
             allowBoosters.Add(type);
         }
 

@@ -59,9 +59,9 @@ public class MyScroll : MonoBehaviour {
 
         foreach (RectTransform r in itms)
         {
-            // Guesses where each item ends up after the drag and picks the one nearest the centre;
-            // vec holds which way to shift.
-            Vector2 p = r.anchoredPosition + (startPos - endPos);
+            // How far the content must move to bring each item to the centre, from where the drag
+            // left it; the shortest wins, and vec holds which way to shift.
+            Vector2 p = -(r.anchoredPosition + endPos);
 
             float val = Vector2.Distance(p, Vector2.zero);
 

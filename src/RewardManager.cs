@@ -26,6 +26,15 @@ public class RewardManager : MonoBehaviour {
 		ChartboostAdAgent.OnFailedToReceiveAdInterstitial += filedReceiveIntersential;
 	}
 	/// <summary>
+	/// Start runs once, so a manager enabled again after it has started adds back the handlers
+	/// that OnDisable removed.
+	/// </summary>
+	void OnEnable(){
+		if (instance == this) {
+			Start ();
+		}
+	}
+	/// <summary>
 	/// The events are static and would keep calling this object after it is disabled unless removed
 	/// here.
 	/// </summary>

@@ -321,6 +321,12 @@ public class GameTests {
 			Assert.InRange(Math.Abs(Mathf.DeltaAngle(angleOf(p), angleOf(s.game.mummy.position))), 119, 180);
 			Assert.Equal(2, GameData.Get().boosters[b.type.ToString()]);
 		}
+
+		// Slow waits for circle 6, and no rush or shield is in stock.
+		Scene none = started(d => d.boosters["rush"] = d.boosters["shield"] = 0);
+		none.Run(15.2f);
+		Assert.Null(none.BoosterOnRing());
+		Assert.Equal(0, GameData.Get().boosters["rush"] + GameData.Get().boosters["shield"]);
 	}
 
 	// Sets the next booster's type and plays until the mummy catches it.
@@ -431,5 +437,9 @@ public class GameTests {
 		s.Run(1);
 		Assert.Equal(-600, s.scroll.scrollWrapper.anchoredPosition.x, 2);
 		Assert.True(s.scroll.dots[2].activeSelf);
+		s.Drag(1200);
+		s.Run(1);
+		Assert.Equal(600, s.scroll.scrollWrapper.anchoredPosition.x, 2);
+		Assert.True(s.scroll.dots[0].activeSelf);
 	}
 }
