@@ -771,7 +771,6 @@ public class MyGame : MonoBehaviour {
         float startTime = timeRemaining;
 
         BoosterTimer.instance.ShowView(Booster.Type.slow);
-        int? preVal = null;
 
         while (timeRemaining > 0)
         {
@@ -880,16 +879,14 @@ public class MyGame : MonoBehaviour {
 
         boosterPoint.localPosition = new Vector3(0, -mummy.parent.GetComponent<RectTransform>().rect.height / 2f, 0);
 
-        Vector3 curWrapperEuler = boosterPointWrapper.eulerAngles;
-        float ang = curWrapperEuler.z;
+        float ang = boosterPointWrapper.eulerAngles.z;
 
         float step = 360f / (float)tombs.Count;
         float resAngle = 0;
 
         for (int i = 0; i < tombs.Count; i++)
         {
-            Vector3 eulerFit = tombs[i].tomb.eulerAngles;
-            float tombAngle = eulerFit.z;
+            float tombAngle = tombs[i].tomb.eulerAngles.z;
 
             // Finds the tomb nearest the wrapper's angle and puts the booster halfway between it
             // and the previous tomb, away from obstacles.

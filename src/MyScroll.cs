@@ -54,7 +54,6 @@ public class MyScroll : MonoBehaviour {
 
         float dist = float.PositiveInfinity;
 
-        float d = Vector2.Distance(startPos, endPos);
         float vec = 0;
 
         foreach (RectTransform r in itms)
