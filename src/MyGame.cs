@@ -169,7 +169,7 @@ public class MyGame : MonoBehaviour {
             foreach (MyFacebook.FrInfo f in MyFacebook.instance.friendsInfo)
             {
                 //no instantiate users without results
-                if (f.score.ToString() == (0).ToString())
+                if (f.score.ToString() == "0")
                 {
                     continue;
                 }
@@ -295,7 +295,7 @@ public class MyGame : MonoBehaviour {
     {
         if (circles >= Config.startCircleRotLvl)
         {
-            circle.RotateAround(circle.position, rotDirCircle, (circleSpeed) * Time.deltaTime * slowCof);
+            circle.RotateAround(circle.position, rotDirCircle, circleSpeed * Time.deltaTime * slowCof);
         }
     }
 
@@ -455,11 +455,11 @@ public class MyGame : MonoBehaviour {
             
             // The circle target is parsed from the digits in the enum name, so the names must
             // carry their number.
-            int cir = System.Convert.ToInt32(new string(Achivements.circles[i].ToString().ToCharArray().Where(c => char.IsDigit(c)).ToArray()));
+            int cir = System.Convert.ToInt32(new string(Achivements.circles[i].ToString().Where(c => char.IsDigit(c)).ToArray()));
 
             // Progress is a percentage; for example 50 total circles against a 200 target gives
             // 25.
-            float val = ((float)data.circles / (float)cir) * 100f;
+            float val = ((float)data.circles / cir) * 100f;
 
             GooglePlayGames.PlayGamesPlatform.Instance.ReportProgress(Achivements.achivementsId[Achivements.circles[i]], val, (bool succes) => { });
         }
@@ -649,7 +649,7 @@ public class MyGame : MonoBehaviour {
             }
             else
             {
-                text = (val).ToString();
+                text = val.ToString();
             }
 
             challengeFriend.profileView.score.text = text;
@@ -807,7 +807,7 @@ public class MyGame : MonoBehaviour {
 
         // Each rush level adds one full clockwise turn; the lerp takes count/2 seconds, so 4 turns
         // take 2 seconds.
-        endAngle.z += -360 * (count);
+        endAngle.z += -360 * count;
 
         while (cof < 1)
         {
@@ -881,7 +881,7 @@ public class MyGame : MonoBehaviour {
 
         float ang = boosterPointWrapper.eulerAngles.z;
 
-        float step = 360f / (float)tombs.Count;
+        float step = 360f / tombs.Count;
         float resAngle = 0;
 
         for (int i = 0; i < tombs.Count; i++)

@@ -117,7 +117,7 @@ public class MyScroll : MonoBehaviour {
 
         for (int i = 0; i < dots.Count; i++)
         {
-            dots[i].SetActive(i == id ? true : false);
+            dots[i].SetActive(i == id);
         }
 
         scroll.enabled = true;
