@@ -179,7 +179,7 @@ public class MyGame : MonoBehaviour {
                     GameObject temp = Instantiate(profilePrefab, Vector3.zero, Quaternion.identity) as GameObject;
                     temp.transform.SetParent(friendView);
 
-                    temp.transform.localScale = new Vector3(1,1,1);
+                    temp.transform.localScale = Vector3.one;
                     temp.transform.localPosition = Vector3.zero;
 
                     ProfileView pV = temp.GetComponent<ProfileView>();
@@ -487,8 +487,8 @@ public class MyGame : MonoBehaviour {
 
         // Restart resets both the ring and the mummy rotation to zero so the first-lap spawn rules
         // apply again.
-        rotatedObj.localEulerAngles = new Vector3(0, 0, 0);
-        circle.localEulerAngles = new Vector3(0, 0, 0);
+        rotatedObj.localEulerAngles = Vector3.zero;
+        circle.localEulerAngles = Vector3.zero;
 
         for (int i = 0; i < tombs.Count; i++)
         {
