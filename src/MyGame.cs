@@ -369,15 +369,15 @@ public class MyGame : MonoBehaviour {
     {
         if (FB.IsLoggedIn && MyFacebook.instance.friendsInfo != null)
         {
-            MyFacebook.FrInfo first = MyFacebook.instance.friendsInfo.Find(o => o.id.ToString() == FB.UserId);
+            MyFacebook.FrInfo player = MyFacebook.instance.friendsInfo.Find(o => o.id.ToString() == FB.UserId);
 
             // Moves the player's own entry down the friends list to keep it ordered by score,
             // highest first, so the list stays sorted after a new personal best.
-            if (circles > System.Convert.ToInt32(first.score))
+            if (circles > System.Convert.ToInt32(player.score))
             {
-                MyFacebook.instance.friendsInfo.Remove(first);
+                MyFacebook.instance.friendsInfo.Remove(player);
 
-                first.score = circles;
+                player.score = circles;
 
                 // Counts back from the end over friends with lower scores.
                 int index = MyFacebook.instance.friendsInfo.Count;
@@ -395,7 +395,7 @@ public class MyGame : MonoBehaviour {
                     }
                 }
 
-                MyFacebook.instance.friendsInfo.Insert(index, first);
+                MyFacebook.instance.friendsInfo.Insert(index, player);
             }
         }
     }
